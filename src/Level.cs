@@ -177,8 +177,8 @@ namespace LevelEditor
 
             images[SPIKES_BR] = Resources.spikesBR;
             images[SPIKES_BL] = Resources.spikesBL;
-            images[SPIKES_TR] = Resources.spikesTL;
-            images[SPIKES_TL] = Resources.spikesTR;
+            images[SPIKES_TR] = Resources.spikesTR;
+            images[SPIKES_TL] = Resources.spikesTL;
 
             images[25] = Resources.dark_rock;
             images[26] = Resources.crate;
