@@ -67,6 +67,15 @@ namespace LevelEditor {
             vscroll.ValueChanged += (s, e) => canvas.Invalidate();
             Controls.AddRange(new Control[] { canvas, hscroll, vscroll, bar });
 
+            AllowDrop = true;
+            DragEnter += (s, e) => {
+                if (!e.Data.GetDataPresent(DataFormats.FileDrop)) return;
+                e.Effect = DragDropEffects.Copy;
+                showOverlay(true);
+            };
+            DragLeave += (s, e) => showOverlay(false);
+            DragDrop += dropMap;
+
             zoom.Value = scale;
             showFields();
         }
@@ -166,6 +175,21 @@ namespace LevelEditor {
             for (int i = 0; i < level.scoreCount; i++)
                 if (new Rectangle(level.scoreX[i] - 15, level.scoreY[i] - 15, 30, 30).Contains(x, y)) return i;
             return -1;
+        }
+
+        void showOverlay(bool on) {
+            level.drawDragDrop = on;
+            canvas.Invalidate();
+        }
+
+        /// <summary>
+        /// Opens the first dropped file as a map written by Save map.
+        /// </summary>
+        void dropMap(object sender, DragEventArgs e) {
+            showOverlay(false);
+            string[] files = (string[])e.Data.GetData(DataFormats.FileDrop);
+            level.loadJMapString(File.ReadAllText(files[0]));
+            showFields();
         }
 
         void saveMap() {

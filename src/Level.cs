@@ -262,6 +262,41 @@ namespace LevelEditor
             return mapString;
         }
 
+        /// <summary>
+        /// Counterpart of getJMapString: resets the level, then applies each line of that form,
+        /// spawn and gravity through the input validating members and scores through addScore. A
+        /// line of any other form, or a block outside the grid or with no image, is skipped.
+        /// </summary>
+        public void loadJMapString(string mapString)
+        {
+            reset();
+            foreach (string line in mapString.Split('\n'))
+            {
+                string[] parts = line.Trim().Split(' ');
+                int[] v = new int[parts.Length - 1];
+                bool numbers = true;
+                for (int i = 0; i < v.Length; i++)
+                    numbers &= int.TryParse(parts[i + 1], out v[i]);
+                if (!numbers)
+                    continue;
+
+                if (parts[0] == "spawn" && v.Length == 2)
+                {
+                    SpawnX = v[0];
+                    SpawnY = v[1];
+                }
+                else if (parts[0] == "gdir" && v.Length == 1)
+                    GDirection = v[0];
+                else if (parts[0] == "bgdir" && v.Length == 1)
+                    Block_GDirection = v[0];
+                else if (parts[0] == "block" && v.Length == 3 && v[0] >= 0 && v[0] < BLOCKGRID_WIDTH
+                    && v[1] >= 0 && v[1] < BLOCKGRID_HEIGHT && v[2] >= -1 && v[2] < images.Length)
+                    blocks[v[0], v[1]] = v[2];
+                else if (parts[0] == "score" && v.Length == 2)
+                    addScore(v[0], v[1]);
+            }
+        }
+
         public void addScore(int x, int y)
         {
             // Once MAX_SCORE coins exist, further calls are ignored silently.

@@ -115,4 +115,29 @@ public class EditorTests {
             Assert.Equal("100", find<TextBox>(editor, "Spawn X").Text);
         }
     }
+
+    [Fact]
+    public void DroppingASavedMapOpensItAndClearsTheOverlay() {
+        Level saved = new Level();
+        saved.blocks[5, 6] = Level.ROCK;
+        saved.addScore(50, 60);
+        saved.SpawnY = 300;
+        saved.GDirection = 1;
+        string path = Path.GetTempFileName();
+        File.WriteAllText(path, saved.getJMapString());
+        try {
+            using (Editor editor = new Editor()) {
+                editor.level.blocks[0, 0] = Level.ROCK;
+                DataObject data = new DataObject(DataFormats.FileDrop, new[] { path });
+                raise(editor, "OnDragEnter", new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None));
+                Assert.True(editor.level.drawDragDrop);
+                raise(editor, "OnDragDrop", new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
+                Assert.False(editor.level.drawDragDrop);
+                Assert.Equal(saved.getJMapString(), editor.level.getJMapString());
+                Assert.Equal("300", find<TextBox>(editor, "Spawn Y").Text);
+            }
+        } finally {
+            File.Delete(path);
+        }
+    }
 }

@@ -119,4 +119,25 @@ public class LevelTests {
                 Assert.NotEqual(black, bitmap.GetPixel(id * 10 + 5, 55).ToArgb());
         }
     }
+
+    [Fact]
+    public void MapTextReadBackGivesTheSameMapAndSkipsLinesOfOtherForms() {
+        Level level = new Level();
+        level.blocks[4, 7] = Level.CBE;
+        level.blocks[49, 0] = 30;
+        level.addScore(120, 80);
+        level.addScore(2400, 10);
+        level.SpawnX = 250;
+        level.SpawnY = 40;
+        level.GDirection = 1;
+        level.Block_GDirection = 3;
+        string map = level.getJMapString();
+
+        Level read = new Level();
+        read.blocks[0, 0] = Level.ROCK;
+        read.addScore(1, 1);
+        read.GDirection = 2;
+        read.loadJMapString(map + "tile 1 2 3\nblock 50 0 1\nblock 2 2 31\nblock 1 1 x\nscore 5\n");
+        Assert.Equal(map, read.getJMapString());
+    }
 }
