@@ -118,6 +118,20 @@ public class LevelTests {
             for (int id = 0; id < 31; id++)
                 Assert.NotEqual(black, bitmap.GetPixel(id * 10 + 5, 55).ToArgb());
         }
+
+        // Each corner spike is drawn with its own image.
+        level.createSpikeMap();
+        using (Bitmap bitmap = new Bitmap(500, 10))
+        using (Graphics g = Graphics.FromImage(bitmap)) {
+            level.draw(g, false, 0, 0, 1);
+            Assert.Equal(resource("spikesTL").GetPixel(5, 5), bitmap.GetPixel(5, 5));
+            Assert.Equal(resource("spikesTR").GetPixel(5, 5), bitmap.GetPixel(495, 5));
+        }
+    }
+
+    static Bitmap resource(string name) {
+        return (Bitmap)typeof(Level).Assembly.GetType("LevelEditor.Properties.Resources")
+            .GetProperty(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
     }
 
     [Fact]
