@@ -133,7 +133,7 @@ namespace LevelEditor
         /// A cell holding -1 is empty. Because a new int array starts as 0, which is DIRT_GRASS,
         /// the grid must be filled with -1 before use.
         /// </summary>
-        public int[,] blocks = new int[50, 50];
+        public int[,] blocks = new int[BLOCKGRID_WIDTH, BLOCKGRID_HEIGHT];
         private int spawnx = 100;
         private int spawny = 100;
         private int gDirection = 0;
@@ -141,8 +141,8 @@ namespace LevelEditor
 
         #region SCORE VARS
         public int scoreCount = 0;
-        public int[] scoreX = new int[250];
-        public int[] scoreY = new int[250];
+        public int[] scoreX = new int[MAX_SCORE];
+        public int[] scoreY = new int[MAX_SCORE];
         #endregion
 
         public Level()
@@ -195,9 +195,9 @@ namespace LevelEditor
 
         public void draw(Graphics g, bool drawGrid, int xoff, int yoff, float scale)
         {
-            for (int x = 0; x < 50; x++)
+            for (int x = 0; x < BLOCKGRID_WIDTH; x++)
             {
-                for (int y = 0; y < 50; y++)
+                for (int y = 0; y < BLOCKGRID_HEIGHT; y++)
                 {
                     if (blocks[x, y] == -1)
                     {
@@ -354,7 +354,7 @@ namespace LevelEditor
         {
             // A fresh array starts as all DIRT_GRASS, so it must be refilled with -1 just as in
             // the constructor.
-            blocks = new int[50, 50];
+            blocks = new int[BLOCKGRID_WIDTH, BLOCKGRID_HEIGHT];
             for (int x = 0; x < BLOCKGRID_WIDTH; x++)
                 for (int y = 0; y < BLOCKGRID_HEIGHT; y++)
                     blocks[x, y] = -1;
