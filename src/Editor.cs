@@ -41,7 +41,7 @@ namespace LevelEditor {
             ClientSize = new Size(1000 + vscroll.Width, 532 + hscroll.Height);
 
             FlowLayoutPanel bar = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 32, WrapContents = false };
-            for (int id = 0; id < 31; id++)
+            for (int id = 0; id < COIN_TOOL; id++)
                 tools.Items.Add(id < blockNames.Length ? blockNames[id] : id.ToString());
             tools.Items.Add("Coin");
             tools.SelectedIndex = 0;
