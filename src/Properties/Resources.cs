@@ -1,5 +1,4 @@
   namespace LevelEditor.Properties {
-    using LevelEditor.Properties;
     
     
     /// <summary>
